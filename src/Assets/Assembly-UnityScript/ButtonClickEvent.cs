@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.Events;
+using Boo.Lang;
+using UnityEngine.UI;
+[System.Serializable]
+public class ButtonClickEvent : MonoBehaviour
+{
+	private AudioSource audioSource;
+
+	private Button button;
+
+	public void Awake()
+	{
+		audioSource = (AudioSource)GetComponent(typeof(AudioSource));
+		button = (Button)GetComponent(typeof(Button));
+		if (!audioSource || !button)
+		{
+			Destroy(this);
+		}
+	}
+
+	public void OnEnable()
+	{
+		button.onClick.RemoveListener(new UnityAction(PlaySound));
+		button.onClick.AddListener(new UnityAction(PlaySound));
+	}
+
+	public void PlaySound()
+	{
+		audioSource.PlayOneShot(@base.script.audioClip_button);
+	}
+}

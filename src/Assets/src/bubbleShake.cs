@@ -1,0 +1,41 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using UnityScript.Lang;
+
+[Serializable]
+public class bubbleShake : MonoBehaviour
+{
+    public float time;
+    public Vector3 scale;
+
+    public virtual void Start()
+    {
+        scale = transform.localScale;
+        StartShaking();
+        return;
+    }
+
+    public virtual void StartShaking()
+    {
+        time = 0;
+        return;
+    }
+
+    public virtual void Update()
+    {
+        if (time > 1)
+        {
+            transform.localScale = scale;
+            Destroy(this);
+            return;
+        }
+        else
+        {
+            transform.localScale = scale * UnityEngine.Random.Range(0.5f, 1.5f);
+            time += Time.deltaTime;
+            return;
+        }
+    }
+}

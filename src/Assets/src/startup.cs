@@ -1,0 +1,32 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityScript.Lang;
+
+[Serializable]
+public class startup : MonoBehaviour
+{
+    [NonSerialized]
+    public static GameObject canvasLoading;
+
+    public static void Awake()
+    {
+        if (!canvasLoading)
+        {
+            canvasLoading = GameObject.Find("CanvasLoading");
+            DontDestroyOnLoad(canvasLoading);
+        }
+        @base.LoadingScreen = canvasLoading.transform.FindChild("LoadingScreen").gameObject;
+        @base.LoadingScreen.SetActive(true);
+        Time.timeScale = 1;
+        return;
+    }
+
+    public virtual void Start()
+    {
+        SceneManager.LoadScene(1);
+        return;
+    }
+}
