@@ -458,6 +458,13 @@ public void ApplyEnemyDamageToPlanet (long damage, bool showfx) {
 
 
 
+public void CloseStartupWindow () {
+	@base.script.StartupInfoWindow.SetActive(false);
+	@base.script.ungui_func = null;
+	Time.timeScale = 1;
+}
+
+
 public void UpdateInfoTimer () {
     if(!!infoBtnText) infoBtnText.text = ""+Localizatron.Instance.Translate("Time Left:") +" "+@base.script.TimeSpanToString(@base.script.shieldEndTime - DateTime.UtcNow);
 }
@@ -575,6 +582,7 @@ public void SaveBuildingsNumber (int id) {
 
 
 public void RebuildAllBuildings () {
+	buildings.Clear();
 	for (var i = 0; i < buildings_number.Length; i++) {
 		var tmp = new List<GameObject>();
 		buildings.Add(tmp);

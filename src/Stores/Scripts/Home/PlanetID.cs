@@ -18,5 +18,6 @@ public class PlanetID : MonoBehaviour
 
     public virtual void BtnClick()
     {
+        @base.script.SetCurrentPlanet(id);
     }
 }
