@@ -347,7 +347,7 @@ public int GiveRandomArtefact () {
 	a.AddOne();
 	UpdateBonuses();
 	foreach(var p in planets) p.UpdateDPS();
-	curPlanet.UpdateDPS();
+	UpdateDPSBar(curPlanet.dps);
 	return a.id;
 }
 
