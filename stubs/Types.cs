@@ -151,7 +151,7 @@ public static class PlayerPrefs {
 
 public static class Resources {
 	public static Object[] LoadAll(string path, Type type) {
-		var found = Host.assets.Where(a => (a.path == path || a.path.StartsWith(path + "/")) && type.IsInstanceOfType(a.asset)).Select(a => a.asset).ToArray();
+		var found = Host.assets.Where(a => a.path == path && type.IsInstanceOfType(a.asset)).Select(a => a.asset).ToArray();
 		var result = Array.CreateInstance(type, found.Length);
 		found.CopyTo(result, 0);
 		return (Object[])result;
