@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Boo.Lang;
 using UnityEngine.UI;
 [System.Serializable]
 public class ButtonHandler : MonoBehaviour

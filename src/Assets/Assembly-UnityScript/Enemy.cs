@@ -1,6 +1,4 @@
 using UnityEngine;
-using Boo.Lang;
-using Boo.Lang.Runtime;
 [System.Serializable]
 public class Enemy
 {
@@ -37,7 +35,7 @@ public class Enemy
 	public Enemy(int id)
 	{
 		planetId = id;
-		save_str = RuntimeServices.op_Addition(RuntimeServices.op_Addition("p", planetId), "EnemyTime");
+		save_str = "p" + planetId + "EnemyTime";
 		Load();
 		spawned = false;
 		Reset();

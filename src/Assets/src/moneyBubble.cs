@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityScript.Lang;
 
 [Serializable]
 public class moneyBubble : MonoBehaviour

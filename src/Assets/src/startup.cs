@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityScript.Lang;
 
 [Serializable]
 public class startup : MonoBehaviour
