@@ -20,8 +20,8 @@ public class ButtonClickEvent : MonoBehaviour
 
 	public void OnEnable()
 	{
-		button.onClick.RemoveListener(new UnityAction(PlaySound));
-		button.onClick.AddListener(new UnityAction(PlaySound));
+		button.onClick.RemoveListener(PlaySound);
+		button.onClick.AddListener(PlaySound);
 	}
 
 	public void PlaySound()

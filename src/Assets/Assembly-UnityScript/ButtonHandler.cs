@@ -15,25 +15,20 @@ public class ButtonHandler : MonoBehaviour
 		img = (Image)transform.FindChild("Image").GetComponent(typeof(Image));
 		btn = (Button)gameObject.GetComponent(typeof(Button));
 		btn.onClick.RemoveAllListeners();
-		btn.onClick.AddListener(new UnityAction(BtnClick));
+		btn.onClick.AddListener(BtnClick);
 	}
 
 	public void Update()
 	{
-		int num;
-		Color color;
 		if (btn.interactable)
 		{
-			num = 1;
-			color = img.color;
-			float num2 = num;
-			color.a = num2;
+			Color color = img.color;
+			color.a = 1;
 			img.color = color;
 			return;
 		}
-		float a = 0.3f;
 		Color color2 = img.color;
-		color2.a = a;
+		color2.a = 0.3f;
 		img.color = color2;
 	}
 

@@ -44,12 +44,8 @@ public class Enemy
 	public virtual void Reset()
 	{
 		last_seen = Time.time;
-		int num = 10 - planetId;
-		int num2 = 30 - planetId * 2;
-		arrive_delay = Random.Range(num, num2);
-		int num3 = 3;
-		int num4 = 6 - planetId / 2;
-		strike_delay = Random.Range(num3, num4);
+		arrive_delay = Random.Range(10 - planetId, 30 - planetId * 2);
+		strike_delay = Random.Range(3, 6 - planetId / 2);
 	}
 
 	public virtual void Load()

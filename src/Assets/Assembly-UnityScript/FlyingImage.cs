@@ -18,12 +18,12 @@ public class FlyingImage : MonoBehaviour
 		rect = (RectTransform)GetComponent(typeof(RectTransform));
 		transform.SetParent(@base.ui_tmp_lower);
 		transform.localScale = Vector3.one;
-		rect.position = (Vector3)from;
-		float x = rect.position.x + Random.Range((0f - rnd), rnd);
+		rect.position = from;
+		float x = rect.position.x + Random.Range(-rnd, rnd);
 		Vector3 position = rect.position;
 		position.x = x;
 		rect.position = position;
-		float y = rect.position.y + Random.Range((0f - rnd), rnd);
+		float y = rect.position.y + Random.Range(-rnd, rnd);
 		Vector3 position2 = rect.position;
 		position2.y = y;
 		rect.position = position2;
