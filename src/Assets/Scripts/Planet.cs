@@ -136,9 +136,8 @@ public void Init (int id) {
 
 
 public void SetCurrent(bool state) {
-	var setactivestate = true;
 	is_current = state;
-	if(state == setactivestate) {
+	if(state) {
 		buildings_root.gameObject.SetActive(true);
 		bubbles_root.gameObject.SetActive(true);
 		GetScore();
@@ -323,7 +322,7 @@ public void LoadStorageOnINIT () {
 		if(killtime < 1 && attacks>0) killtime = UnityEngine.Random.Range(1,3);
 
 
-		var activePlanet = (@base.curPlanetId == this.planetId)?(true):(false);
+		var activePlanet = @base.curPlanetId == planetId;
 
 
 		if(attacks>0) {
@@ -374,16 +373,16 @@ public void LoadStorageOnINIT () {
 				((pwindow.transform.FindChild("ResLost")).GetComponent(typeof(UnityEngine.UI.Text)) as UnityEngine.UI.Text).text = @base.script.FormatCurrency(damaged);
 				((pwindow.transform.FindChild("ResLost")).GetComponent(typeof(UnityEngine.UI.Text)) as UnityEngine.UI.Text).color = (damaged<=0)?colorGreen:colorRed;
 
-				var total_res_detector = ((pwindow.transform.FindChild("TRes")).GetComponent(typeof(UnityEngine.UI.Text)) as UnityEngine.UI.Text);
+				var total_res_text = ((pwindow.transform.FindChild("TRes")).GetComponent(typeof(UnityEngine.UI.Text)) as UnityEngine.UI.Text);
 				var total_res_now = score+storage_score;
 				var total_res_difference = total_res_now - scoreStart;
 				if(total_res_difference>0) {
-                    total_res_detector.color = colorGreen;
-				    total_res_detector.text = @base.script.FormatCurrency(total_res_now)+ " (+"+ @base.script.FormatCurrency(total_res_difference) + ")";
+                    total_res_text.color = colorGreen;
+				    total_res_text.text = @base.script.FormatCurrency(total_res_now)+ " (+"+ @base.script.FormatCurrency(total_res_difference) + ")";
 				}
 				else {
-                    total_res_detector.color = colorRed;
-				    total_res_detector.text = @base.script.FormatCurrency(total_res_now)+ " ("+ @base.script.FormatCurrency(total_res_difference) + ")";
+                    total_res_text.color = colorRed;
+				    total_res_text.text = @base.script.FormatCurrency(total_res_now)+ " ("+ @base.script.FormatCurrency(total_res_difference) + ")";
 				}
 
 				var pwindow_button_close = ((pwindow.transform.FindChild("Button")).GetComponent(typeof(UnityEngine.UI.Button)) as UnityEngine.UI.Button);
@@ -416,8 +415,8 @@ public void LoadStorageOnINIT () {
 				   }
 				}
 
-				var xx = ((pwindow_button_getpro.transform.FindChild("Image")).GetComponent(typeof(SmoothRandomMove)) as SmoothRandomMove);
-				xx.StartMoving(2, 50, 3);
+				var pwindow_button_getpro_move = ((pwindow_button_getpro.transform.FindChild("Image")).GetComponent(typeof(SmoothRandomMove)) as SmoothRandomMove);
+				pwindow_button_getpro_move.StartMoving(2, 50, 3);
 				
 				
 				infoWindowAlreadyShown = true;
@@ -438,11 +437,9 @@ public void ApplyEnemyDamageToPlanet (long damage, bool showfx) {
     if(damage >= storage_score) {
        var overdamage = (damage - storage_score);
        
-       var score_latest = overdamage;
+       AddScore(-overdamage, showfx);
        
-       AddScore(-score_latest, showfx);
-       
-       damage = storage_score + score_latest;
+       damage = storage_score + overdamage;
        
        storage_score = 0;
     }
@@ -466,7 +463,7 @@ public void CloseStartupWindow () {
 
 
 public void UpdateInfoTimer () {
-    if(!!infoBtnText) infoBtnText.text = ""+Localizatron.Instance.Translate("Time Left:") +" "+@base.script.TimeSpanToString(@base.script.shieldEndTime - DateTime.UtcNow);
+    if(infoBtnText) infoBtnText.text = ""+Localizatron.Instance.Translate("Time Left:") +" "+@base.script.TimeSpanToString(@base.script.shieldEndTime - DateTime.UtcNow);
 }
 
 
@@ -476,8 +473,8 @@ public void CollectStorage () {
 		SaveStorageAmount();
 	}
 	else {
-		var s_tmp = storage_score;
-		AddScore(s_tmp);
+		var collected = storage_score;
+		AddScore(collected);
 		storage_score = 0;
 		SaveStorageAmount();
 		@base.script.UpdateBuildingsButtons();
@@ -486,7 +483,7 @@ public void CollectStorage () {
         
         KillAllBubbles();
                 
-        if(s_tmp > 0) @base.script.PopScoreText((int)s_tmp, 2f);
+        if(collected > 0) @base.script.PopScoreText((int)collected, 2f);
         
 	}
 }
@@ -540,7 +537,7 @@ public void AddBulding (int id, bool playLanding) {
 				var randId = UnityEngine.Random.Range(0,buildings[foundMax].Count-1);
 				var remObj = buildings[foundMax][randId];
 				buildings[foundMax].Remove(remObj);
-				if(!!remObj) UnityEngine.Object.Destroy(remObj.gameObject);
+				if(remObj) UnityEngine.Object.Destroy(remObj.gameObject);
 			}
 		}
 	}
@@ -552,8 +549,7 @@ public void AddBulding (int id, bool playLanding) {
 
 
 
-	GameObject obj = null;
-    obj = ((UnityEngine.Object.Instantiate(buildings_sources[id]))as UnityEngine.GameObject);
+	GameObject obj = Instantiate(buildings_sources[id]);
 	buildings[id].Add(obj);
 	
 	obj.transform.SetParent(buildings_root);
@@ -584,8 +580,7 @@ public void SaveBuildingsNumber (int id) {
 public void RebuildAllBuildings () {
 	buildings.Clear();
 	for (var i = 0; i < buildings_number.Length; i++) {
-		var tmp = new List<GameObject>();
-		buildings.Add(tmp);
+		buildings.Add(new List<GameObject>());
 		if(buildings_number[i]>0) {
 			for(var b = 0; b < buildings_number[i]; b++) {
 				AddBulding(i, false);
@@ -614,7 +609,7 @@ public void AllFxFlyToScore () {
 	var target = @base.script.ScoreText.rectTransform.position;
 	var Fxs = GameObject.FindGameObjectsWithTag("flyingRes");
 	foreach(var s in Fxs) {
-		if(!!s) (((s.GetComponent(typeof(FlyingImage))) as FlyingImage)).SetTarget(target);
+		if(s) (((s.GetComponent(typeof(FlyingImage))) as FlyingImage)).SetTarget(target);
 	}
 }
 
@@ -681,8 +676,6 @@ public void SpawnBubbles (long s) {
 	
 	var num = (int)(bubbles_max * procentage);
 	
-	GameObject obj = null;
-	
 	if(num == 0) {
 		if(storage_score > dps*7) num = 2;
 		else if(storage_score > dps*2) num = 1;
@@ -725,7 +718,7 @@ public void SpawnBubbles (long s) {
 
 
 public GameObject AddBubble (int id) {
-	GameObject obj = (UnityEngine.Object.Instantiate(bubble_source) as UnityEngine.GameObject);
+	GameObject obj = Instantiate(bubble_source);
 	obj.transform.SetParent(bubbles_root, false);
     obj.transform.position = new Vector3((UnityEngine.Random.Range(UnityEngine.Screen.width*0.1f, UnityEngine.Screen.width*0.65f)), (UnityEngine.Random.Range(UnityEngine.Screen.height*0.2f, UnityEngine.Screen.height*0.5f)), bubbles_root.position.z);
 
@@ -756,7 +749,7 @@ public void KillAllBubbles (bool spawnScoreFx) {
 	if(bubbles==null) return;
 	
 	for(var i = 0; i<bubbles.Length; i++) {
-		if(!!bubbles[i]) {
+		if(bubbles[i]) {
 			
 			var posTmp = bubbles[i].transform.position;
 			
@@ -777,9 +770,7 @@ public void UpdatePrices () {
 
 
 public void ReadLockState () {
-	var lock_stateTMP = PlayerPrefs.GetInt(lock_save_str);
-	
-	if (lock_stateTMP == 1) unlocked = true;
+	if (PlayerPrefs.GetInt(lock_save_str) == 1) unlocked = true;
 	else unlocked = false;
 
 }
@@ -861,9 +852,8 @@ public void EnemyStrike (long amount) {
 		if(amount==0 && enemy!=null && enemy.spawned) {
 			hitdmg = storage_score;
 			
-			var planetId_TMP = planetId;
-			if(planetId_TMP==0) hitdmg += (long)(score * UnityEngine.Random.Range(0.05f,0.1f));
-    		else if(planetId_TMP==1) hitdmg += (long)(score * UnityEngine.Random.Range(0.2f,0.5f));
+			if(planetId==0) hitdmg += (long)(score * UnityEngine.Random.Range(0.05f,0.1f));
+    		else if(planetId==1) hitdmg += (long)(score * UnityEngine.Random.Range(0.2f,0.5f));
     		else hitdmg += (long)(score * UnityEngine.Random.Range(0.5f,0.7f));
 		}
 		else hitdmg = amount;
@@ -953,31 +943,31 @@ public void LoadBuildingsNumbers () {
 
 
 public void SetPlanetSize (bool rebuild) {
-	var tmp = 0.0f;
+	var sizeAdd = 0.0f;
 	if(buildings_number[2] > 0 ) {
-		tmp = tmp + 0.2f; // 1m
+		sizeAdd = sizeAdd + 0.2f; // 1m
 	}
 	if(buildings_number[4] > 0 ) {
-		tmp = tmp + 0.2f; // 3m
+		sizeAdd = sizeAdd + 0.2f; // 3m
 	}
 	if(buildings_number[5] > 0 ) {
-		tmp = tmp + 0.2f; //8m
+		sizeAdd = sizeAdd + 0.2f; //8m
 	}
 	if(buildings_number[6] > 0 ) {
-		tmp = tmp + 0.2f; //16m
+		sizeAdd = sizeAdd + 0.2f; //16m
 	}
 	if(buildings_number[7] > 0 ) {
-		tmp = tmp + 0.2f; //15m
+		sizeAdd = sizeAdd + 0.2f; //15m
 	}
 	if(buildings_number[8] > 0 ) {
-		tmp = tmp + 0.2f; //17m
+		sizeAdd = sizeAdd + 0.2f; //17m
 	}
 	if(buildings_number[9] > 0 ) {
-		tmp = tmp + 0.2f; //19m
+		sizeAdd = sizeAdd + 0.2f; //19m
 	}
 
 	
-	var sizeCal = planetSizeInitial + tmp;
+	var sizeCal = planetSizeInitial + sizeAdd;
 	if(sizeCal>2) sizeCal = 2;
 	
 	var rebuildNow = false;
@@ -995,7 +985,7 @@ public void SetPlanetSize (bool rebuild) {
 	
 	if(rebuildNow) {
 		foreach(Transform b in  buildings_root) {
-			if(!!b) {
+			if(b) {
 			    UnityEngine.Object.Destroy(b.gameObject);
 			}
 		}
@@ -1061,11 +1051,8 @@ public TimeSpan ExpeditionTimeLeft () {
 		return new TimeSpan();
     }
 
-    TimeSpan t;
-	t = new TimeSpan();
-    
     var ET = expedition_time.AddMinutes(ExpeditionDuration());
-    t = ET - DateTime.UtcNow;
+    var t = ET - DateTime.UtcNow;
     
     if(ET <= DateTime.UtcNow) {
         ExpeditionComplete();
