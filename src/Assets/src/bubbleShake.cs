@@ -13,13 +13,11 @@ public class bubbleShake : MonoBehaviour
     {
         scale = transform.localScale;
         StartShaking();
-        return;
     }
 
     public virtual void StartShaking()
     {
         time = 0;
-        return;
     }
 
     public virtual void Update()
@@ -28,13 +26,11 @@ public class bubbleShake : MonoBehaviour
         {
             transform.localScale = scale;
             Destroy(this);
-            return;
         }
         else
         {
             transform.localScale = scale * UnityEngine.Random.Range(0.5f, 1.5f);
             time += Time.deltaTime;
-            return;
         }
     }
 }

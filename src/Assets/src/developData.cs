@@ -20,13 +20,12 @@ public class developData : MonoBehaviour
     public virtual void Update()
     {
         CalculateFPS();
-        return;
     }
 
     public virtual void OnGUI()
     {
         float val = accum / frames;
-        string format = val.ToString("f0");
+        string text = val.ToString("f0");
         if (null == bg_style)
         {
             bg_style = new GUIStyle(GUI.skin.box);
@@ -34,8 +33,7 @@ public class developData : MonoBehaviour
             bg_style.fontSize = 20;
         }
         bg_style.normal.textColor = val >= 30 ? Color.white : Color.red;
-        GUI.Box(new Rect(Screen.width - 55, 5, 50, 30), format, bg_style);
-        return;
+        GUI.Box(new Rect(Screen.width - 55, 5, 50, 30), text, bg_style);
     }
 
     public virtual void CalculateFPS()
@@ -48,11 +46,6 @@ public class developData : MonoBehaviour
             timeleft = updateInterval;
             accum = 0;
             frames = 0;
-            return;
-        }
-        else
-        {
-            return;
         }
     }
 }

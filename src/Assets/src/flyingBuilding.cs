@@ -24,7 +24,6 @@ public class flyingBuilding : MonoBehaviour
         fx = (GameObject)Instantiate(fx_source, model.position, Quaternion.identity);
         fx.transform.SetParent(model);
         @base.script.audioSource.PlayOneShot(@base.script.audioClip_heavy_swing);
-        return;
     }
 
     public virtual void Update()
@@ -64,11 +63,6 @@ public class flyingBuilding : MonoBehaviour
             Vector3 fallPos = model.localPosition;
             fallPos.y = newHeight;
             model.localPosition = fallPos;
-            return;
-        }
-        else
-        {
-            return;
         }
     }
 }

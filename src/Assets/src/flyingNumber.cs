@@ -16,14 +16,12 @@ public class flyingNumber : MonoBehaviour
     {
         dir = -1;
         StartAnimate();
-        return;
     }
 
     public virtual void Animate()
     {
         dir = 1;
         StartAnimate();
-        return;
     }
 
     public virtual void StartAnimate()
@@ -32,7 +30,6 @@ public class flyingNumber : MonoBehaviour
         up_speed = Screen.height / 5;
         animate = true;
         lifetime = 1.5f;
-        return;
     }
 
     public virtual void Update()
@@ -53,6 +50,5 @@ public class flyingNumber : MonoBehaviour
             color.a = alpha;
             txt.color = color;
         }
-        return;
     }
 }

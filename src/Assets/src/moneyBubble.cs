@@ -21,7 +21,6 @@ public class moneyBubble : MonoBehaviour
         ui_img = (Image)transform.GetChild(0).GetComponent(typeof(Image));
         ui_img.sprite = pl.currency_sprite;
         ui_text = (Text)transform.GetChild(1).GetComponent(typeof(Text));
-        return;
     }
 
     public virtual void Pop()
@@ -32,24 +31,20 @@ public class moneyBubble : MonoBehaviour
         Invoke("DieInTime", 0.05f);
         @base.script.audioSource.PlayOneShot(@base.script.audioClip_bubble);
         ui_text.gameObject.SetActive(false);
-        return;
     }
 
     public virtual void UpdateText(long score)
     {
         ui_text.text = @base.script.FormatCurrency(score);
-        return;
     }
 
     public virtual void ScaleByTime()
     {
         transform.localScale = Vector3.Lerp(transform.localScale, target_scale, Time.deltaTime * 100);
-        return;
     }
 
     public virtual void DieInTime()
     {
         Destroy(gameObject);
-        return;
     }
 }

@@ -10,12 +10,10 @@ public class objRotate : MonoBehaviour
     public virtual void Start()
     {
         speed = 200;
-        return;
     }
 
     public virtual void OnGUI()
     {
         transform.Rotate(Vector3.up * Time.fixedDeltaTime * speed);
-        return;
     }
 }

@@ -20,12 +20,10 @@ public class startup : MonoBehaviour
         @base.LoadingScreen = canvasLoading.transform.FindChild("LoadingScreen").gameObject;
         @base.LoadingScreen.SetActive(true);
         Time.timeScale = 1;
-        return;
     }
 
     public virtual void Start()
     {
         SceneManager.LoadScene(1);
-        return;
     }
 }
