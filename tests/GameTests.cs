@@ -43,7 +43,7 @@ public class GameTests {
 
 
 	[Fact]
-	public void J1_LoadingScreenStaysUntilTheGameIsSetUp () {
+	public void LoadingScreenStaysUntilTheGameIsSetUp () {
 		Play();
 		Host.Start(prefs);
 		Assert.True(@base.LoadingScreen.activeSelf);
@@ -56,7 +56,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J2_PlanetSurvivesARestart () {
+	public void PlanetSurvivesARestart () {
 		var p = Play();
 		p.AddScore(1000);
 		foreach(var b in new[] {"Buy0", "Buy1", "Buy2"}) Assert.True(Game.Click(b));
@@ -74,7 +74,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J3_BuyingABuildingPaysAndRaisesPriceAndIncome () {
+	public void BuyingABuildingPaysAndRaisesPriceAndIncome () {
 		var p = Play();
 		p.AddScore(15);
 		Assert.True(Game.Click("Buy0"));
@@ -98,7 +98,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J4_IncomeFillsTheStorageUpToItsCap () {
+	public void IncomeFillsTheStorageUpToItsCap () {
 		var p = PlayWithBuilding();
 		Host.Wait(3);
 		Assert.Equal(3, p.storage_score);
@@ -115,7 +115,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J5_PoppingABubbleMovesItsShareToTheScore () {
+	public void PoppingABubbleMovesItsShareToTheScore () {
 		var p = PlayWithBuilding();
 		Host.Wait(8);
 		Assert.Equal(2, p.bubbles_num);
@@ -127,7 +127,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J6_CollectMovesTheWholeStorage () {
+	public void CollectMovesTheWholeStorage () {
 		var p = PlayWithBuilding();
 		Host.Wait(8);
 		Assert.True(Game.Click("CollectButton"));
@@ -139,7 +139,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J7_TappingShakesSpinsAndEarns () {
+	public void TappingShakesSpinsAndEarns () {
 		var p = Play();
 		Assert.True(Game.Click("TapButton"));
 		Assert.Equal(1, p.score);
@@ -150,7 +150,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J8_EnemiesArriveStrikeAndCanBeKilled () {
+	public void EnemiesArriveStrikeAndCanBeKilled () {
 		var p = Play();
 		p.AddScore(6000);
 		Assert.True(Game.Click("PlanetButton1"));
@@ -185,7 +185,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J9_AwayReportShowsWhatHappenedAndPauses () {
+	public void AwayReportShowsWhatHappenedAndPauses () {
 		PlayWithBuilding();
 		AwayFor(TimeSpan.FromMinutes(5));
 		var p = Restart();
@@ -204,7 +204,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J10_PlanetButtonsUnlockAndSwitchPlanets () {
+	public void PlanetButtonsUnlockAndSwitchPlanets () {
 		var p = Play();
 		p.AddScore(6000);
 		Assert.True(Game.Click("PlanetButton1"));
@@ -224,7 +224,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J11_ExpeditionBringsAnArtefact () {
+	public void ExpeditionBringsAnArtefact () {
 		var p = Play();
 		p.AddScore(20000);
 		Assert.True(Game.Click("Buy0"));
@@ -250,7 +250,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J12_TextsComeFromTheLanguageTable () {
+	public void TextsComeFromTheLanguageTable () {
 		Play();
 		Assert.Equal("Collect", Text("CollectButton/Text"));
 		Assert.True(Game.Click("ExpeditionButton"));
@@ -258,7 +258,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J13_EffectsPlay () {
+	public void EffectsPlay () {
 		Play();
 		Host.Start(prefs);
 		Host.Step();

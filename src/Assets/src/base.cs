@@ -187,7 +187,7 @@ public void PopScoreText (int s, Vector3 from, float size, bool toScore) {
 	fn.Animate();
 
 	var to = toScore ? ScoreText.rectTransform.position : StorageSlider.transform.position;
-	var img = (GameObject)Instantiate(curPlanet.currency_source);
+	var img = Instantiate(curPlanet.currency_source);
 	((FlyingImage)img.GetComponent(typeof(FlyingImage))).Launch(from, to, 1000, 30);
 }
 
